@@ -317,12 +317,12 @@ namespace LocalTransformer
 		}
 
 		/// <summary>
-		/// The datatable argument is not stored. This overload behaves the same as the
-		/// three-argument one.
+		/// The datatable is stored as the localized form's dtVisualProperties.
 		/// </summary>
 		public void AddLocalizedForm(string sLanguage, string sLanguageISO, string sFilePath,System.Data.DataTable datatable)
 		{
 			clsLocalizedForm cL=new clsLocalizedForm(sLanguage, sLanguageISO, sFilePath);
+			cL.dtVisualProperties=datatable;
 			cL.AssemblyFilepath=AssemblyFilepath;
 			cL.ResourceName=ResourceName;
 			this.LocalizedForms.Add( cL);
@@ -416,6 +416,93 @@ namespace LocalTransformer
         }
         #endregion
     }
+	#endregion
+
+	#region source/LocalTransformerEngine/AssemblyProgrammingLanguageType.cs
+	/// <summary>
+	/// The programming language or kind of an assembly in the project.
+	/// </summary>
+	public enum AssemblyProgrammingLanguageType
+	{
+		DotNet1_0,
+		DotNet1_1,
+		DotNet2_0,
+		DotNet3_0,
+		DotNet3_5,
+		Java,
+		HTML,
+		XML,
+		Text,
+		DB
+	}
+	#endregion
+
+	#region source/LocalTransformerEngine/VisualProperties.cs
+	/// <summary>
+	/// The visual properties of one localized form: propNames[i] is the resource key of propValues[i].
+	/// </summary>
+	public class VisualProperties
+	{
+		public ArrayList propNames=new ArrayList();
+		public ArrayList propValues=new ArrayList();
+
+		public int Count
+		{
+			get { return propNames.Count; }
+		}
+
+		public bool IsVisualProperty(string key)
+		{
+			return propNames.IndexOf(key)!=-1;
+		}
+
+		public object GetPropertyValue(string key)
+		{
+			return propValues[propNames.IndexOf(key)];
+		}
+	}
+	#endregion
+
+	#region source/LocalTransformerEngine/ProjectProperties.cs
+	/// <summary>
+	/// The project properties, as loaded from the project file's ProjectPropertiesNode into xmlhelper.
+	/// </summary>
+	public class ProjectProperties
+	{
+		public static ProjectProperties Instance=new ProjectProperties();
+		public XmlDocument xmlhelper=new XmlDocument();
+
+		/// <summary>
+		/// The text of each DotNetExcludedProperty element; empty while nothing is loaded.
+		/// </summary>
+		public ArrayList DotNetExcludedProperties
+		{
+			get
+			{
+				ArrayList ar=new ArrayList();
+				foreach (XmlNode no in xmlhelper.SelectNodes("//DotNetExcludedProperty")) ar.Add(no.InnerText);
+				return ar;
+			}
+		}
+	}
+	#endregion
+
+	#region source/LocalTransformerEngine/LogHelper.cs
+	/// <summary>
+	/// Reports exceptions that nothing else catches.
+	/// </summary>
+	public class LogHelper
+	{
+		public static void AddLogUnhandledExceptionHandlers()
+		{
+			AppDomain.CurrentDomain.UnhandledException+=new UnhandledExceptionEventHandler(OnUnhandledException);
+		}
+
+		private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+		{
+			clsModule.ShowError("Unhandled exception", (Exception)e.ExceptionObject);
+		}
+	}
 	#endregion
 
 	#region source/translator_dotnet1_1/DotNet1_1_Builder.cs
@@ -690,11 +777,10 @@ namespace LocalTransformer
 						int dot=cM.ResourceName.LastIndexOf(".resources");
 						string resourcename=cM.ResourceName.Substring(0,dot);
 						ResourceManager rm=new ResourceManager(resourcename,globalassem);
-						// The resource set is read through a fixed "es" culture, and tryParents is
-						// true, so missing entries fall back to the neutral resources in the main
-						// assembly. cM.ResourceSet stays null if this fails, and the later foreach
-						// over it would then throw.
-						System.Resources.ResourceSet rs=rm.GetResourceSet(new CultureInfo("es",true),true,true);
+						// The resource set is the assembly's own neutral one, so that no satellite
+						// beside it changes the originals. cM.ResourceSet stays null if this fails,
+						// and the later foreach over it would then throw.
+						System.Resources.ResourceSet rs=rm.GetResourceSet(CultureInfo.InvariantCulture,true,true);
 						cM.ResourceSet=rs;
 						cM.IsStringResource=clsHelpFunctions.IsStringResource(rs);
 
@@ -730,18 +816,18 @@ namespace LocalTransformer
                 // The size is parsed with the current culture first, then with ',' replaced by
                 // '.', then with '.' replaced by ','. This way, for example, "8.25" and "8,25"
                 // both load whatever decimal separator the machine uses.
-                try { femSize = float.Parse(emSizeString); }
+                try { femSize = float.Parse(emSizeString, NumberStyles.Float); }
                 catch
                 {
                     try
                     {
                         emSizeString = emSizeString.Replace(",", ".");
-                        femSize = float.Parse(emSizeString);
+                        femSize = float.Parse(emSizeString, NumberStyles.Float);
                     }
                     catch
                     {
                         emSizeString = emSizeString.Replace(".", ",");
-                        femSize = float.Parse(emSizeString);
+                        femSize = float.Parse(emSizeString, NumberStyles.Float);
                     }
                    
                     
@@ -778,7 +864,7 @@ namespace LocalTransformer
             //convert to real types
             int sepiffindex = type_name.IndexOf(",");
             string realTypeName = type_name.Substring(0, sepiffindex);
-            string realAssemblyName = type_name.Substring(sepiffindex + 2, type_name.Length - sepiffindex - 2);
+            string realAssemblyName = type_name.Substring(sepiffindex + 1).Split(',')[0].Trim();
             type_name = realTypeName;
 
 
@@ -791,15 +877,11 @@ namespace LocalTransformer
 
 
             //start looking in the system assemblies
-            string sysdir = System.Environment.SystemDirectory;
-            int pos = sysdir.LastIndexOf("\\");
-            sysdir = sysdir.Substring(0, pos);
-            // This builds <Windows>\microsoft.net\framework\<runtime version>\ from the system
-            // directory's parent and this program's runtime version, for example "v1.1.4322".
-            sysdir = sysdir + "\\microsoft.net\\framework\\" + Assembly.GetExecutingAssembly().ImageRuntimeVersion+"\\";
+            // The framework folder is the one of the running core library, on Windows
+            // <Windows>\Microsoft.NET\Framework\<runtime version>\.
+            string sysdir = Path.GetDirectoryName(typeof(object).Assembly.Location) + "\\";
 
-            // This appends ".dll" to the whole remaining assembly string. That only names a file
-            // when the type string carries no version or key parts after the assembly name.
+            // The file is the assembly name up to its first comma, without version or key parts.
             Assembly systemassem = Assembly.LoadFrom(sysdir + realAssemblyName + ".dll");
             Type[] systypes = systemassem.GetTypes();
             for (int i = 0; i <= systypes.GetUpperBound(0); i++)
@@ -902,10 +984,12 @@ namespace LocalTransformer
                             }
                             else if (clsModule.ShouldCheckItem(de.Value, de.Key.ToString()))
                             {
-                                // For non-string resources the row lookup is not null-checked. A
-                                // key with no row raises an exception that ends generation for the
-                                // whole assembly, unlike the string branch, which skips such keys.
+                                // A key with no row is skipped, as in the string branch above.
                                 DataRow dr = FindRowWithKey(cL, de.Key.ToString());
+                                if (dr == null)
+                                {
+                                    continue;
+                                }
                                 if (dr["not_translate"].ToString() == bool.TrueString)
                                 {
                                     try

@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using Xunit;
+
+/// <summary>
+/// J1-J5 of ../shared/jobs.md, each run as a user does: the built program under mono on input made here.
+/// </summary>
+public class JobTests
+{
+	[Fact]
+	public void J1_StringResource_TranslatesKeepsAndLeavesOut_FromNeutralResourcesEachTime()
+	{
+		string dir=Input.NewDir();
+		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"},{"Keep","Keep me"},{"Extra","Only here"}});
+		Input.WriteProject(dir,"Strings","",Input.Localized("Strings","es")+Input.Localized("Strings","de"),"",
+			new[]{"Greeting","Hola","False","Keep","Mantener","False"},
+			new[]{"Greeting","Hallo","False","Keep","Behalten","True"});
+
+		Input.Build(dir,"es",0);
+		Assert.Equal("Mantener",Input.Satellite(dir,"es","Strings")["Keep"]);
+		Input.Build(dir,"de",1);
+
+		Hashtable de=Input.Satellite(dir,"de","Strings");
+		Assert.Equal("Hallo",de["Greeting"]);
+		Assert.Equal("Keep me",de["Keep"]);
+		Assert.False(de.ContainsKey("Extra"));
+		Assert.Equal("de",AssemblyName.GetAssemblyName(Input.SatellitePath(dir,"de")).CultureInfo.Name);
+	}
+
+	[Fact]
+	public void J2_FormResource_TranslatesStringsKeepsExcludedAndCopiesTheRest()
+	{
+		string dir=Input.NewDir();
+		Input.MakeAssembly(dir,"Form1",new Hashtable{{"$this.Text","Main"},{"button1.Text","OK"},{"label1.Text","Label"},
+			{"textBox1.Name","textBox1"},{"button2.Text","New"},{"button1.Location",new Point(10,20)}});
+		Input.WriteProject(dir,"Form1","",Input.Localized("Form1","de"),".Name",
+			new[]{"$this.Text","Haupt","False","button1.Text","","False","label1.Text","Etikett","True","textBox1.Name","tb","False"});
+
+		Input.Build(dir,"de",0);
+
+		Hashtable de=Input.Satellite(dir,"de","Form1");
+		Assert.Equal("Haupt",de["$this.Text"]);
+		Assert.Equal("OK",de["button1.Text"]);
+		Assert.Equal("Label",de["label1.Text"]);
+		Assert.Equal("textBox1",de["textBox1.Name"]);
+		Assert.Equal(new Point(10,20),de["button1.Location"]);
+	}
+
+	[Fact]
+	public void J3_VisualProperties_ReplaceOrAddFontBitmapAndSerializedTypes()
+	{
+		string dir=Input.NewDir();
+		Input.MakeAssembly(dir,"Form1",new Hashtable{{"$this.Text","Main"},{"$this.Font",new Font(FontFamily.GenericSansSerif,8f)}});
+		MemoryStream png=new MemoryStream();
+		new Bitmap(2,3).Save(png,ImageFormat.Png);
+		string props=
+			"<VisualProperty PropertyType=\"System.Drawing.Font, System.Drawing\" PropertyKey=\"$this.Font\" FontFamily=\"DejaVu Sans\" emSize=\"12,5\" Bold=\"True\" Italic=\"False\" Strikeout=\"False\" Underline=\"False\"/>"+
+			"<VisualProperty PropertyType=\"System.Drawing.Bitmap, System.Drawing\" PropertyKey=\"$this.BackgroundImage\" ImageContent=\""+Xml(png.ToArray())+"\"/>"+
+			"<VisualProperty PropertyType=\"System.Drawing.Size, System.Drawing, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a\" PropertyKey=\"button1.Size\">"+Xml(new Size(5,6))+"</VisualProperty>"+
+			"<VisualProperty PropertyType=\"App.Margin, App\" PropertyKey=\"button1.Margin\">"+SecurityElement.Escape("<Margin><Left>3</Left><Top>4</Top></Margin>")+"</VisualProperty>";
+		Input.WriteProject(dir,"Form1","",Input.Localized("Form1","de",props),"",new[]{"$this.Text","Haupt","False"});
+
+		Input.Build(dir,"de",0);
+
+		ResolveEventHandler app=(s,e)=>e.Name.StartsWith("App,")?Assembly.LoadFrom(Path.Combine(dir,"App.dll")):null;
+		AppDomain.CurrentDomain.AssemblyResolve+=app;
+		try
+		{
+			Hashtable de=Input.Satellite(dir,"de","Form1");
+			Font font=(Font)de["$this.Font"];
+			Assert.Equal(12.5f,font.Size);
+			Assert.True(font.Bold);
+			Assert.Equal(3,((Bitmap)de["$this.BackgroundImage"]).Height);
+			Assert.Equal(new Size(5,6),de["button1.Size"]);
+			object margin=de["button1.Margin"];
+			Assert.Equal("App.Margin",margin.GetType().FullName);
+			Assert.Equal(4,margin.GetType().GetField("Top").GetValue(margin));
+		}
+		finally
+		{
+			AppDomain.CurrentDomain.AssemblyResolve-=app;
+		}
+	}
+
+	[Fact]
+	public void J4_StrongName_SignsWithTheKey_AndAMissingKeyMakesNoSatellite()
+	{
+		string dir=Input.NewDir();
+		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"}});
+		Directory.CreateDirectory(Path.Combine(dir,"keys"));
+		Input.Run("sn","-k keys/app.snk",dir);
+		Input.WriteProject(dir,"Strings","keys\\app.snk",Input.Localized("Strings","de"),"",new[]{"Greeting","Hallo","False"});
+
+		Input.Build(dir,"de",0);
+
+		byte[] publicKey=new StrongNameKeyPair(File.ReadAllBytes(Path.Combine(dir,"keys","app.snk"))).PublicKey;
+		byte[] token=SHA1.Create().ComputeHash(publicKey).Reverse().Take(8).ToArray();
+		Assert.Equal(token,AssemblyName.GetAssemblyName(Input.SatellitePath(dir,"de")).GetPublicKeyToken());
+
+		Directory.Delete(Path.Combine(dir,"de"),true);
+		Input.WriteProject(dir,"Strings","keys\\missing.snk",Input.Localized("Strings","de"),"",new[]{"Greeting","Hallo","False"});
+		Assert.Contains("Error Assembly Key File for Strong Name Signing could not be found !",Input.Build(dir,"de",0));
+		Assert.False(File.Exists(Input.SatellitePath(dir,"de")));
+	}
+
+	[Theory]
+	[InlineData("de Other.dll 0 /usr/bin/al project.xml","NullReferenceException")]
+	[InlineData("de App.dll 0","IndexOutOfRangeException")]
+	[InlineData("de App.dll 0 /usr/bin/al missing.xml","FileNotFoundException")]
+	public void J5_BadInput_PrintsTheExceptionAndMakesNothing(string args,string exception)
+	{
+		string dir=Input.NewDir();
+		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"}});
+		Input.WriteProject(dir,"Strings","",Input.Localized("Strings","de"),"",new[]{"Greeting","Hallo","False"});
+
+		string output=Input.Build(dir,args.Replace("project.xml",Path.Combine(dir,"project.xml")).Replace("missing.xml",Path.Combine(dir,"missing.xml")));
+
+		Assert.Contains(exception,output);
+		Assert.False(Directory.Exists(Path.Combine(dir,"de")));
+	}
+
+	private static string Xml(object value)
+	{
+		StringWriter sw=new StringWriter();
+		new XmlSerializer(value.GetType()).Serialize(sw,value);
+		return SecurityElement.Escape(sw.ToString());
+	}
+}
