@@ -882,8 +882,15 @@ namespace LocalTransformer
             string sysdir = Path.GetDirectoryName(typeof(object).Assembly.Location) + "\\";
 
             // The file is the assembly name up to its first comma, without version or key parts.
-            Assembly systemassem = Assembly.LoadFrom(sysdir + realAssemblyName + ".dll");
-            Type[] systypes = systemassem.GetTypes();
+            // An assembly that is not there, such as a library beside the translated assembly, is
+            // looked up in the referenced assemblies below.
+            Type[] systypes = new Type[0];
+            try
+            {
+                Assembly systemassem = Assembly.LoadFrom(sysdir + realAssemblyName + ".dll");
+                systypes = systemassem.GetTypes();
+            }
+            catch (FileNotFoundException) { }
             for (int i = 0; i <= systypes.GetUpperBound(0); i++)
                 if (systypes[i].FullName == type_name) return systypes[i];
 
@@ -908,8 +915,9 @@ namespace LocalTransformer
 
             for (int i = 0; i < visassems.Count; i++)
             {
-                // References that failed to load are null here, so GetTypes would throw on them.
+                // References that failed to load are null here and are passed over.
                 Assembly curassem = (Assembly)visassems[i];
+                if (curassem == null) continue;
                 Type[] curtypes = curassem.GetTypes();
                 for (int j = 0; j <= curtypes.GetUpperBound(0); j++)
                     if (curtypes[j].FullName==type_name) return curtypes[j];
@@ -938,8 +946,9 @@ namespace LocalTransformer
                 if (cL != null)
                 {
                     // The intermediate .resources file is written next to the main assembly and is
-                    // later embedded from that path.
-                    string cultureResourcePath = cA.MainDirectory + cM.Name + "." + cL.LanguageISO + ".resources";
+                    // later embedded from that path. Its name holds the namespace, so that forms of
+                    // one name in two namespaces do not overwrite each other's file.
+                    string cultureResourcePath = cA.MainDirectory + cM.Namespace + "." + cM.Name + "." + cL.LanguageISO + ".resources";
                     string outputResourcename = cM.Namespace + "." + cM.Name + "." + cL.LanguageISO + ".resources";
                     ResourceWriter rw = new ResourceWriter(cultureResourcePath);
 

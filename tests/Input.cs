@@ -22,12 +22,13 @@ static class Input
 		return dir;
 	}
 
-	public static void MakeAssembly(string dir,string name,IDictionary resources)
+	/// <summary>mcsArguments: more references, sources or resources for App.dll.</summary>
+	public static void MakeAssembly(string dir,string name,IDictionary resources,string mcsArguments="")
 	{
 		using (ResourceWriter rw=new ResourceWriter(Path.Combine(dir,"App."+name+".resources")))
 			foreach (DictionaryEntry de in resources) rw.AddResource((string)de.Key,de.Value);
 		File.WriteAllText(Path.Combine(dir,"Margin.cs"),"namespace App { [System.Serializable] public class Margin { public int Left; public int Top; } }");
-		Run("mcs","-target:library -out:App.dll -resource:App."+name+".resources Margin.cs",dir);
+		Run("mcs","-target:library -out:App.dll -resource:App."+name+".resources Margin.cs "+mcsArguments,dir);
 	}
 
 	public static string Localized(string name,string iso,string visualProperties="")

@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using System.Security;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
@@ -39,10 +40,16 @@ public class JobTests
 	public void J2_FormResource_TranslatesStringsKeepsExcludedAndCopiesTheRest()
 	{
 		string dir=Input.NewDir();
+		using (ResourceWriter rw=new ResourceWriter(Path.Combine(dir,"App.Setup.Form1.resources"))) rw.AddResource("button1.Location",new Point(1,2));
 		Input.MakeAssembly(dir,"Form1",new Hashtable{{"$this.Text","Main"},{"button1.Text","OK"},{"label1.Text","Label"},
-			{"textBox1.Name","textBox1"},{"button2.Text","New"},{"button1.Location",new Point(10,20)}});
+			{"textBox1.Name","textBox1"},{"button2.Text","New"},{"button1.Location",new Point(10,20)}},"-resource:App.Setup.Form1.resources");
 		Input.WriteProject(dir,"Form1","",Input.Localized("Form1","de"),".Name",
 			new[]{"$this.Text","Haupt","False","button1.Text","","False","label1.Text","Etikett","True","textBox1.Name","tb","False"});
+		// A second form of the same name in another namespace.
+		string project=Path.Combine(dir,"project.xml");
+		File.WriteAllText(project,File.ReadAllText(project).Replace("</Assembly>",
+			"<MainForm AssemblyFilename=\"App.dll\" AssemblyFilepath=\"App.dll\" IsLocalizable=\"True\" Name=\"Form1\" Namespace=\"App.Setup\" ResourceName=\"App.Setup.Form1.resources\">"+
+			Input.Localized("Setup.Form1","de")+"</MainForm></Assembly>"));
 
 		Input.Build(dir,"de",0);
 
@@ -52,25 +59,34 @@ public class JobTests
 		Assert.Equal("Label",de["label1.Text"]);
 		Assert.Equal("textBox1",de["textBox1.Name"]);
 		Assert.Equal(new Point(10,20),de["button1.Location"]);
+		Assert.Equal(new Point(1,2),Input.Satellite(dir,"de","Setup.Form1")["button1.Location"]);
 	}
 
 	[Fact]
 	public void J3_VisualProperties_ReplaceOrAddFontBitmapAndSerializedTypes()
 	{
 		string dir=Input.NewDir();
-		Input.MakeAssembly(dir,"Form1",new Hashtable{{"$this.Text","Main"},{"$this.Font",new Font(FontFamily.GenericSansSerif,8f)}});
+		// App.dll references Lib.dll beside it and Gone.dll, which is not there.
+		File.WriteAllText(Path.Combine(dir,"Lib.cs"),"namespace Lib { [System.Serializable] public class Border { public int Width; } }");
+		File.WriteAllText(Path.Combine(dir,"Gone.cs"),"namespace Gone { public class Missing { } }");
+		File.WriteAllText(Path.Combine(dir,"Uses.cs"),"namespace App { public class Uses { public Gone.Missing Missing; public Lib.Border Border; } }");
+		Input.Run("mcs","-target:library Lib.cs",dir);
+		Input.Run("mcs","-target:library Gone.cs",dir);
+		Input.MakeAssembly(dir,"Form1",new Hashtable{{"$this.Text","Main"},{"$this.Font",new Font(FontFamily.GenericSansSerif,8f)}},"-r:Gone.dll -r:Lib.dll Uses.cs");
+		File.Delete(Path.Combine(dir,"Gone.dll"));
 		MemoryStream png=new MemoryStream();
 		new Bitmap(2,3).Save(png,ImageFormat.Png);
 		string props=
 			"<VisualProperty PropertyType=\"System.Drawing.Font, System.Drawing\" PropertyKey=\"$this.Font\" FontFamily=\"DejaVu Sans\" emSize=\"12,5\" Bold=\"True\" Italic=\"False\" Strikeout=\"False\" Underline=\"False\"/>"+
 			"<VisualProperty PropertyType=\"System.Drawing.Bitmap, System.Drawing\" PropertyKey=\"$this.BackgroundImage\" ImageContent=\""+Xml(png.ToArray())+"\"/>"+
 			"<VisualProperty PropertyType=\"System.Drawing.Size, System.Drawing, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a\" PropertyKey=\"button1.Size\">"+Xml(new Size(5,6))+"</VisualProperty>"+
-			"<VisualProperty PropertyType=\"App.Margin, App\" PropertyKey=\"button1.Margin\">"+SecurityElement.Escape("<Margin><Left>3</Left><Top>4</Top></Margin>")+"</VisualProperty>";
+			"<VisualProperty PropertyType=\"App.Margin, App\" PropertyKey=\"button1.Margin\">"+SecurityElement.Escape("<Margin><Left>3</Left><Top>4</Top></Margin>")+"</VisualProperty>"+
+			"<VisualProperty PropertyType=\"Lib.Border, Lib, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null\" PropertyKey=\"button1.Border\">"+SecurityElement.Escape("<Border><Width>7</Width></Border>")+"</VisualProperty>";
 		Input.WriteProject(dir,"Form1","",Input.Localized("Form1","de",props),"",new[]{"$this.Text","Haupt","False"});
 
 		Input.Build(dir,"de",0);
 
-		ResolveEventHandler app=(s,e)=>e.Name.StartsWith("App,")?Assembly.LoadFrom(Path.Combine(dir,"App.dll")):null;
+		ResolveEventHandler app=(s,e)=>File.Exists(Path.Combine(dir,e.Name.Split(',')[0]+".dll"))?Assembly.LoadFrom(Path.Combine(dir,e.Name.Split(',')[0]+".dll")):null;
 		AppDomain.CurrentDomain.AssemblyResolve+=app;
 		try
 		{
@@ -83,6 +99,8 @@ public class JobTests
 			object margin=de["button1.Margin"];
 			Assert.Equal("App.Margin",margin.GetType().FullName);
 			Assert.Equal(4,margin.GetType().GetField("Top").GetValue(margin));
+			object border=de["button1.Border"];
+			Assert.Equal(7,border.GetType().GetField("Width").GetValue(border));
 		}
 		finally
 		{
