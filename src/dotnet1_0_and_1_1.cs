@@ -948,8 +948,8 @@ namespace LocalTransformer
                     // The intermediate .resources file is written next to the main assembly and is
                     // later embedded from that path. Its name holds the namespace, so that forms of
                     // one name in two namespaces do not overwrite each other's file.
-                    string cultureResourcePath = cA.MainDirectory + cM.Namespace + "." + cM.Name + "." + cL.LanguageISO + ".resources";
                     string outputResourcename = cM.Namespace + "." + cM.Name + "." + cL.LanguageISO + ".resources";
+                    string cultureResourcePath = cA.MainDirectory + outputResourcename;
                     ResourceWriter rw = new ResourceWriter(cultureResourcePath);
 
                     try

@@ -86,7 +86,11 @@ public class JobTests
 
 		Input.Build(dir,"de",0);
 
-		ResolveEventHandler app=(s,e)=>File.Exists(Path.Combine(dir,e.Name.Split(',')[0]+".dll"))?Assembly.LoadFrom(Path.Combine(dir,e.Name.Split(',')[0]+".dll")):null;
+		ResolveEventHandler app=(s,e)=>
+		{
+			string file=Path.Combine(dir,e.Name.Split(',')[0]+".dll");
+			return File.Exists(file)?Assembly.LoadFrom(file):null;
+		};
 		AppDomain.CurrentDomain.AssemblyResolve+=app;
 		try
 		{
