@@ -672,10 +672,10 @@ namespace LocalTransformer
 						System.IO.MemoryStream mydata=new MemoryStream();
 						StreamWriter sw=new StreamWriter(mydata);
 						string imageinnerdata=image.InnerText;
-						XmlSerializer mophs= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
+						XmlSerializer serializer= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
 						System.IO.StringReader myr=new StringReader(imageinnerdata);
 					
-						byte[] imgdata=(byte[])mophs.Deserialize(myr);
+						byte[] imgdata=(byte[])serializer.Deserialize(myr);
 						TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
 						Bitmap myBitmap=new Bitmap(new MemoryStream((byte[])imgdata));
 						cM.Image=myBitmap;
@@ -701,10 +701,10 @@ namespace LocalTransformer
 							System.IO.MemoryStream mydata=new MemoryStream();
 							StreamWriter sw=new StreamWriter(mydata);
 							string imageinnerdata=image_lf.InnerText;
-							XmlSerializer mophs= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
+							XmlSerializer serializer= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
 							System.IO.StringReader myr=new StringReader(imageinnerdata);
 					
-							byte[] imgdata=(byte[])mophs.Deserialize(myr);
+							byte[] imgdata=(byte[])serializer.Deserialize(myr);
 							TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
 							Bitmap myBitmap=new Bitmap(new MemoryStream((byte[])imgdata));
 							cL.Image=myBitmap;
@@ -728,10 +728,10 @@ namespace LocalTransformer
                                     System.IO.MemoryStream mydata = new MemoryStream();
                                     StreamWriter sw = new StreamWriter(mydata);
                                     string imageinnerdata = GetAttribute(nlVisualProperties[visprop], "ImageContent");
-                                    XmlSerializer mophs = new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
+                                    XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
                                     System.IO.StringReader myr = new StringReader(imageinnerdata);
 
-                                    byte[] imgdata = (byte[])mophs.Deserialize(myr);
+                                    byte[] imgdata = (byte[])serializer.Deserialize(myr);
                                     TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
                                     Bitmap myBitmap = new Bitmap(new MemoryStream((byte[])imgdata));
                                     loadedPropertyValue = myBitmap;
@@ -741,10 +741,10 @@ namespace LocalTransformer
                                 {
                                     //load data
                                     string imageinnerdata = GetAttribute(nlVisualProperties[visprop], "ImageContent");
-                                    XmlSerializer mophs = new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
+                                    XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
                                     System.IO.StringReader myr = new StringReader(imageinnerdata);
 
-                                    byte[] imgdata = (byte[])mophs.Deserialize(myr);
+                                    byte[] imgdata = (byte[])serializer.Deserialize(myr);
                                     TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
                                     Icon loadedIcon = new Icon(new MemoryStream((byte[])imgdata));
 
@@ -759,8 +759,8 @@ namespace LocalTransformer
                                 {
                                     //load with other deserializer
                                     Type stype = GetVisualPropertyType(cA.FullFilepath, propTypeString);
-                                    XmlSerializer ms = new System.Xml.Serialization.XmlSerializer(stype);
-                                    loadedPropertyValue = ms.Deserialize(new System.IO.StringReader(nlVisualProperties[visprop].InnerText));
+                                    XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(stype);
+                                    loadedPropertyValue = serializer.Deserialize(new System.IO.StringReader(nlVisualProperties[visprop].InnerText));
                                 }
 								cL.VisualProperties.propNames.Add(propname);
 								cL.VisualProperties.propValues.Add(loadedPropertyValue);
@@ -808,7 +808,7 @@ namespace LocalTransformer
 		{
             try
             {
-                string fontssjfamily = ((XmlNode)no.Attributes["FontFamily"]).Value;
+                string fontfamily = ((XmlNode)no.Attributes["FontFamily"]).Value;
 
                 //use local english culture info
                 string emSizeString = ((XmlNode)no.Attributes["emSize"]).Value;
@@ -844,7 +844,7 @@ namespace LocalTransformer
                 if (underline) fs |= FontStyle.Underline;
                 // LoadFont returns null on any failure. A null value is then stored as the
                 // property's value.
-                Font f = new Font(fontssjfamily, femSize, fs);
+                Font f = new Font(fontfamily, femSize, fs);
                 return f;
             }
             catch (Exception ex)
@@ -854,17 +854,18 @@ namespace LocalTransformer
             return null;
 		}
         /// <summary>
-        /// This method returns the type of a type
+        /// This method returns the type named by a type string
         /// </summary>
-        /// <param name="typefullname"></param>
+        /// <param name="assembly_filepath"></param>
+        /// <param name="type_name"></param>
         /// <returns></returns>
         private static Type GetVisualPropertyType(string assembly_filepath,string type_name)
         {
-            //example:  type="System.Windows.Forms.ItemBoundPropertyStore, System.Windows.Forms, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"
+            //example:  type="System.Windows.Forms.AnchorStyles, System.Windows.Forms, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"
             //convert to real types
-            int sepiffindex = type_name.IndexOf(",");
-            string realTypeName = type_name.Substring(0, sepiffindex);
-            string realAssemblyName = type_name.Substring(sepiffindex + 1).Split(',')[0].Trim();
+            int separatorindex = type_name.IndexOf(",");
+            string realTypeName = type_name.Substring(0, separatorindex);
+            string realAssemblyName = type_name.Substring(separatorindex + 1).Split(',')[0].Trim();
             type_name = realTypeName;
 
 
