@@ -559,7 +559,7 @@ namespace LocalTransformer
 		{
 			// This throws if the attribute is missing, because GetNamedItem returns null. Every
 			// attribute read this way is required in the project file.
-			return no.Attributes.GetNamedItem(attribute_name).Value.ToString();
+			return no.Attributes.GetNamedItem(attribute_name).Value;
 		}
 
 		#region This method reads the environment
@@ -613,14 +613,14 @@ namespace LocalTransformer
 						string fullname="";
 						try
 						{
-							name=asns[asn_num].Name.ToString();
+							name=asns[asn_num].Name;
 						}
 						catch
 						{
 						}
 						try
 						{
-							fullname=asns[asn_num].FullName.ToString();
+							fullname=asns[asn_num].FullName;
 						}
 						catch
 						{
@@ -677,7 +677,7 @@ namespace LocalTransformer
 					
 						byte[] imgdata=(byte[])serializer.Deserialize(myr);
 						TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
-						Bitmap myBitmap=new Bitmap(new MemoryStream((byte[])imgdata));
+						Bitmap myBitmap=new Bitmap(new MemoryStream(imgdata));
 						cM.Image=myBitmap;
 					}
 				
@@ -706,7 +706,7 @@ namespace LocalTransformer
 					
 							byte[] imgdata=(byte[])serializer.Deserialize(myr);
 							TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
-							Bitmap myBitmap=new Bitmap(new MemoryStream((byte[])imgdata));
+							Bitmap myBitmap=new Bitmap(new MemoryStream(imgdata));
 							cL.Image=myBitmap;
 						}
 							
@@ -733,7 +733,7 @@ namespace LocalTransformer
 
                                     byte[] imgdata = (byte[])serializer.Deserialize(myr);
                                     TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
-                                    Bitmap myBitmap = new Bitmap(new MemoryStream((byte[])imgdata));
+                                    Bitmap myBitmap = new Bitmap(new MemoryStream(imgdata));
                                     loadedPropertyValue = myBitmap;
 
                                 }
@@ -746,7 +746,7 @@ namespace LocalTransformer
 
                                     byte[] imgdata = (byte[])serializer.Deserialize(myr);
                                     TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
-                                    Icon loadedIcon = new Icon(new MemoryStream((byte[])imgdata));
+                                    Icon loadedIcon = new Icon(new MemoryStream(imgdata));
 
                                     loadedPropertyValue = loadedIcon;
 
@@ -808,10 +808,10 @@ namespace LocalTransformer
 		{
             try
             {
-                string fontfamily = ((XmlNode)no.Attributes["FontFamily"]).Value;
+                string fontfamily = no.Attributes["FontFamily"].Value;
 
                 //use local english culture info
-                string emSizeString = ((XmlNode)no.Attributes["emSize"]).Value;
+                string emSizeString = no.Attributes["emSize"].Value;
                 float femSize=0;
                 // The size is parsed with the current culture first, then with ',' replaced by
                 // '.', then with '.' replaced by ','. This way, for example, "8.25" and "8,25"
@@ -833,10 +833,10 @@ namespace LocalTransformer
                     
                 }
 
-                bool bold = ((XmlNode)no.Attributes["Bold"]).Value == bool.TrueString;
-                bool italic = ((XmlNode)no.Attributes["Italic"]).Value == bool.TrueString;
-                bool strikeout = ((XmlNode)no.Attributes["Strikeout"]).Value == bool.TrueString;
-                bool underline = ((XmlNode)no.Attributes["Underline"]).Value == bool.TrueString;
+                bool bold = no.Attributes["Bold"].Value == bool.TrueString;
+                bool italic = no.Attributes["Italic"].Value == bool.TrueString;
+                bool strikeout = no.Attributes["Strikeout"].Value == bool.TrueString;
+                bool underline = no.Attributes["Underline"].Value == bool.TrueString;
                 FontStyle fs = FontStyle.Regular;
                 if (bold) fs |= FontStyle.Bold;
                 if (italic) fs |= FontStyle.Italic;
@@ -903,9 +903,9 @@ namespace LocalTransformer
             {
                 string name = "";
                 string fullname = "";
-                try { name = asns[asn_num].Name.ToString(); }
+                try { name = asns[asn_num].Name; }
                 catch { }
-                try { fullname = asns[asn_num].FullName.ToString(); }
+                try { fullname = asns[asn_num].FullName; }
                 catch { }
 
                 Assembly visassem = null;
@@ -1070,7 +1070,7 @@ namespace LocalTransformer
                     }
                     finally
                     {
-                        if (rw != null) ((IDisposable)rw).Dispose();
+                        if (rw != null) rw.Dispose();
                     }
                 }
                 #endregion
@@ -1123,7 +1123,7 @@ namespace LocalTransformer
             }
             finally
             {
-                if (pr1 != null) ((IDisposable)pr1).Dispose();
+                if (pr1 != null) pr1.Dispose();
             }
             #endregion
         }
