@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Security;
 using System.Diagnostics;
 using System.Resources;
 using System.Reflection;
@@ -8,8 +7,6 @@ using System.Collections;
 using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
-using System.ComponentModel;
-using System.Drawing.Design;
 using System.Drawing;
 using System.Data;
 
@@ -77,8 +74,7 @@ namespace LocalTransformer
 					// call. The finally block restores it even when GetFullPath throws.
 					System.Environment.CurrentDirectory=projectdirectory;
 
-					string absolutepath=System.IO.Path.GetFullPath(Filepath);
-					return absolutepath;
+					return System.IO.Path.GetFullPath(Filepath);
 				}
 				finally
 				{
@@ -168,8 +164,7 @@ namespace LocalTransformer
                 // directory to "" would throw.
                 System.Environment.CurrentDirectory = directorypath;
 
-                string absolutefilepath = Path.GetFullPath(filepath);
-                return absolutefilepath;
+                return Path.GetFullPath(filepath);
             }
             finally
             {
@@ -199,14 +194,12 @@ namespace LocalTransformer
 		/// <returns></returns>
 		public static bool IsStringResource(System.Resources.ResourceSet rs)
 		{
-						bool all=true; 
-
-                        // Only a resource set whose values are all strings counts as a string
-                        // resource. An empty set returns true.
-                        foreach (DictionaryEntry en in rs) {
-								if (!(en.Value is string)) return false;
-						}
-						return all;
+			// Only a resource set whose values are all strings counts as a string
+			// resource. An empty set returns true.
+			foreach (DictionaryEntry en in rs) {
+				if (!(en.Value is string)) return false;
+			}
+			return true;
 		}
 		#endregion 
 	}
@@ -362,8 +355,7 @@ namespace LocalTransformer
 					}
 					object o=this.ResourceSet.GetObject("$this.Localizable");
 					if (o==null) return false;
-					bool b=(bool)o;
-					return b;
+					return (bool)o;
 				}
 				else
 				{
@@ -574,7 +566,6 @@ namespace LocalTransformer
 			xDoc.Load(PROJECT_FILE);
 
 			XmlNode nProject=xDoc.SelectSingleNode("//Project"); //Select the Project node
-			XmlNodeList nlLanguages=xDoc.SelectNodes("//Language");
 			XmlNodeList nlDT=xDoc.SelectNodes("//DT");
 			// DTINDEX is an index into all <DT> nodes in the document, taken from the command
 			// line. Only the first table of that dataset is used as the translation table.
@@ -669,14 +660,11 @@ namespace LocalTransformer
 					XmlNode image=nlMainFormResources[mainforms].SelectSingleNode(".//Image");
 					if (image!=null)
 					{
-						System.IO.MemoryStream mydata=new MemoryStream();
-						StreamWriter sw=new StreamWriter(mydata);
 						string imageinnerdata=image.InnerText;
 						XmlSerializer serializer= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
 						System.IO.StringReader myr=new StringReader(imageinnerdata);
 					
 						byte[] imgdata=(byte[])serializer.Deserialize(myr);
-						TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
 						Bitmap myBitmap=new Bitmap(new MemoryStream(imgdata));
 						cM.Image=myBitmap;
 					}
@@ -698,14 +686,11 @@ namespace LocalTransformer
 						XmlNode image_lf=curlocform.SelectSingleNode(".//Image");
 						if (image_lf!=null)
 						{
-							System.IO.MemoryStream mydata=new MemoryStream();
-							StreamWriter sw=new StreamWriter(mydata);
 							string imageinnerdata=image_lf.InnerText;
 							XmlSerializer serializer= new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
 							System.IO.StringReader myr=new StringReader(imageinnerdata);
 					
 							byte[] imgdata=(byte[])serializer.Deserialize(myr);
-							TypeConverter tconv=TypeDescriptor.GetConverter(typeof(byte[]));
 							Bitmap myBitmap=new Bitmap(new MemoryStream(imgdata));
 							cL.Image=myBitmap;
 						}
@@ -725,14 +710,11 @@ namespace LocalTransformer
                                 // node's inner XML using the type resolved from the assembly.
                                 if (propTypeString.StartsWith("System.Drawing.Bitmap"))
                                 {
-                                    System.IO.MemoryStream mydata = new MemoryStream();
-                                    StreamWriter sw = new StreamWriter(mydata);
                                     string imageinnerdata = GetAttribute(nlVisualProperties[visprop], "ImageContent");
                                     XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(byte[]));
                                     System.IO.StringReader myr = new StringReader(imageinnerdata);
 
                                     byte[] imgdata = (byte[])serializer.Deserialize(myr);
-                                    TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
                                     Bitmap myBitmap = new Bitmap(new MemoryStream(imgdata));
                                     loadedPropertyValue = myBitmap;
 
@@ -745,7 +727,6 @@ namespace LocalTransformer
                                     System.IO.StringReader myr = new StringReader(imageinnerdata);
 
                                     byte[] imgdata = (byte[])serializer.Deserialize(myr);
-                                    TypeConverter tconv = TypeDescriptor.GetConverter(typeof(byte[]));
                                     Icon loadedIcon = new Icon(new MemoryStream(imgdata));
 
                                     loadedPropertyValue = loadedIcon;
@@ -844,8 +825,7 @@ namespace LocalTransformer
                 if (underline) fs |= FontStyle.Underline;
                 // LoadFont returns null on any failure. A null value is then stored as the
                 // property's value.
-                Font f = new Font(fontfamily, femSize, fs);
-                return f;
+                return new Font(fontfamily, femSize, fs);
             }
             catch (Exception ex)
             {
@@ -1130,14 +1110,11 @@ namespace LocalTransformer
 
         public static DataRow FindRowWithKey(clsLocalizedForm cL, string key)
         {
-            System.Data.DataTable datatable = DT;
-
             System.Data.DataRow[] rows;
-            System.Data.DataTable tableOrderDetails = datatable;
             // Each value is quoted for a DataTable.Select filter, where a single quote is escaped
             // by doubling it. For example, O'Neil becomes 'O''Neil'. Only the first matching row
             // is used.
-            rows = tableOrderDetails.Select("key='" + EscapeFilterValue(key) + "' and assembly='" + EscapeFilterValue(cL.AssemblyFilepath) + "' and resource='" + EscapeFilterValue(cL.ResourceName) + "'");
+            rows = DT.Select("key='" + EscapeFilterValue(key) + "' and assembly='" + EscapeFilterValue(cL.AssemblyFilepath) + "' and resource='" + EscapeFilterValue(cL.ResourceName) + "'");
             if (rows.GetUpperBound(0) >= 0)
                 return rows[0];
             else return null;
