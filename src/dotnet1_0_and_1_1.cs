@@ -102,13 +102,8 @@ namespace LocalTransformer
 		{
 			get
 			{
-				// Only the first DotNet1_0 test can match; the repeated ones are never reached.
-				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_0) return "DotNet1_0";
-				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_0) return "DotNet1_0";
-				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_0) return "DotNet1_0";
 				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_0) return "DotNet1_0";
 				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_1) return "DotNet1_1";
-				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet1_0) return "DotNet1_0";
 				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet2_0) return "DotNet2_0";
 				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet3_0) return "DotNet3_0";
 				if (AssemblyProgrammingLanguage==AssemblyProgrammingLanguageType.DotNet3_5) return "DotNet3_5";
