@@ -8,12 +8,12 @@ using LocalTransformer;
 using Xunit;
 
 /// <summary>
-/// J6 of ../shared/jobs.md: the engine model's public calls, as the larger program makes them.
+/// The engine model's public calls, as the larger program makes them.
 /// </summary>
 public class EngineTests
 {
 	[Fact]
-	public void J6_Assembly_LanguageTypeRoundTrip_MainForm_AndPathsFromTheProjectFile()
+	public void Assembly_LanguageTypeRoundTrip_MainForm_AndPathsFromTheProjectFile()
 	{
 		clsAssembly cA=new clsAssembly();
 		foreach (AssemblyProgrammingLanguageType type in Enum.GetValues(typeof(AssemblyProgrammingLanguageType)))
@@ -49,7 +49,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void J6_MainForm_LocalizedFormsAndIsLocalizable()
+	public void MainForm_LocalizedFormsAndIsLocalizable()
 	{
 		clsMainForm cM=new clsMainForm();
 		cM.AssemblyFilepath="App.dll";
@@ -73,7 +73,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void J6_HelpFunctionsAndModule()
+	public void HelpFunctionsAndModule()
 	{
 		string dir=Input.NewDir();
 		Assert.Equal("key.snk",clsHelpFunctions.GetAbsolutePath("","key.snk"));

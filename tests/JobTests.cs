@@ -12,12 +12,12 @@ using System.Xml.Serialization;
 using Xunit;
 
 /// <summary>
-/// J1-J5 of ../shared/jobs.md, each run as a user does: the built program under mono on input made here.
+/// The program's jobs, each run as a user does: the built program under mono on input made here.
 /// </summary>
 public class JobTests
 {
 	[Fact]
-	public void J1_StringResource_TranslatesKeepsAndLeavesOut_FromNeutralResourcesEachTime()
+	public void StringResource_TranslatesKeepsAndLeavesOut_FromNeutralResourcesEachTime()
 	{
 		string dir=Input.NewDir();
 		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"},{"Keep","Keep me"},{"Extra","Only here"}});
@@ -37,7 +37,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_FormResource_TranslatesStringsKeepsExcludedAndCopiesTheRest()
+	public void FormResource_TranslatesStringsKeepsExcludedAndCopiesTheRest()
 	{
 		string dir=Input.NewDir();
 		using (ResourceWriter rw=new ResourceWriter(Path.Combine(dir,"App.Setup.Form1.resources"))) rw.AddResource("button1.Location",new Point(1,2));
@@ -63,7 +63,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_VisualProperties_ReplaceOrAddFontBitmapAndSerializedTypes()
+	public void VisualProperties_ReplaceOrAddFontBitmapAndSerializedTypes()
 	{
 		string dir=Input.NewDir();
 		// App.dll references Lib.dll beside it and Gone.dll, which is not there.
@@ -113,7 +113,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_StrongName_SignsWithTheKey_AndAMissingKeyMakesNoSatellite()
+	public void StrongName_SignsWithTheKey_AndAMissingKeyMakesNoSatellite()
 	{
 		string dir=Input.NewDir();
 		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"}});
@@ -137,7 +137,7 @@ public class JobTests
 	[InlineData("de Other.dll 0 /usr/bin/al project.xml","NullReferenceException")]
 	[InlineData("de App.dll 0","IndexOutOfRangeException")]
 	[InlineData("de App.dll 0 /usr/bin/al missing.xml","FileNotFoundException")]
-	public void J5_BadInput_PrintsTheExceptionAndMakesNothing(string args,string exception)
+	public void BadInput_PrintsTheExceptionAndMakesNothing(string args,string exception)
 	{
 		string dir=Input.NewDir();
 		Input.MakeAssembly(dir,"Strings",new Hashtable{{"Greeting","Hello"}});
